@@ -188,7 +188,7 @@ namespace SeldaVio.MFR.Items
 			AddItem(path, IsFolder, mask);
 
 			if(!IsFolder) return;
-			if(FolderAddStyle == FolderAddStyle.Off) return;
+			if(FolderAddStyle == FolderAddStyle.FolderOnly) return;
 			// OneLevelRecursion lists only the direct children of the top folder.
 			if(FolderAddStyle == FolderAddStyle.OneLevelRecursion && !TopMost) return;
 

@@ -10,7 +10,6 @@ namespace SeldaVio.MFR.Items
 	using SeldaVio.MFR.Sort;
 
 	public delegate bool ApplyProgressHandler(object Sender, int Index, RenameItem ri, Log log);
-	public delegate bool AdderProgressCallback(Adder sender);
 	internal delegate int CompareMethod(RenameItem ri1, RenameItem ri2);
 
 	public enum FolderAddStyle
