@@ -27,6 +27,7 @@ namespace SeldaVio.MFR
         //==========================
         public static void SetAccessToEveryone(string path)
         {
+            if (Environment.OSVersion.Platform != PlatformID.Win32NT) return;
             //--------------------------------------------------
             // Reads the current ACL settings for the directory
             //--------------------------------------------------
