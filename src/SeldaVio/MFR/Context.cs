@@ -143,7 +143,7 @@ namespace SeldaVio.MFR
 
         public void EndSession()
         {
-
+            ConfigManager.Save();
         }
 
         public string GetDataFilePath(string FileName)
@@ -158,6 +158,8 @@ namespace SeldaVio.MFR
 
         public void RaiseError(string message, Exception ex)
         {
+            Console.Error.WriteLine(ex == null ? message : message + ": " + ex.Message);
+            Tools.Log("{0}", ex, message);
         }
 
     }

@@ -254,7 +254,7 @@ namespace SeldaVio.MFR
             {
                 pText += Environment.NewLine + p_ex.ToString();
             }
-            File.AppendAllText(path, pText);
+            File.AppendAllText(path, pText + Environment.NewLine);
         }
 
         #endregion

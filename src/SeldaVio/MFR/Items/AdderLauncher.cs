@@ -65,9 +65,9 @@ namespace SeldaVio.MFR.Items
 		/// </summary>
 		public bool Adding
 		{
-			// StartAdd must have been called first. Only the Running state counts; a blocked or
-			// unstarted thread reads as not adding.
-			get { return mThread.ThreadState == ThreadState.Running; }
+			// StartAdd must have been called first. A thread waiting on a lock still reads as
+			// adding.
+			get { return mThread.IsAlive; }
 		}
 
 		/// <summary>

@@ -181,9 +181,8 @@ namespace SeldaVio.MFR.Items
 		/// </summary>
 		public bool CalcingPreview
 		{
-			// Blocked or sleeping states read as not running, so a short wait inside the applier
-			// reports false.
-			get { return mApplierThread.ThreadState == ThreadState.Running; }
+			// True until the applier thread ends, also while it waits on a lock.
+			get { return mApplierThread.IsAlive; }
 		}
 
 		/// <summary>
