@@ -1,0 +1,126 @@
+using System;
+using System.IO;
+using System.Xml;
+using SeldaVio.MFR;
+using SeldaVio.MFR.Filters;
+using SeldaVio.MFR.Items;
+using Xunit;
+
+namespace SeldaVio.MFR.Tests
+{
+    public class RenameTests
+    {
+        [Fact]
+        public void ApplyRenamesFilesAndTheUndoLogRestoresThem()
+        {
+            using (TempFolder tf = new TempFolder("hello world.txt", "OLD notes.md"))
+            {
+                RenameItemList ril = Context.Current.RenameItemList;
+                tf.AddItems("hello world.txt", "OLD notes.md");
+                TempFolder.AddLettersCase(LettersCaseFilter.CaseType.Title);
+
+                TempFolder.Calc(true);
+                Assert.Equal(tf["Hello World.txt"], TempFolder.PreviewPath(ril[0]));
+                Assert.Equal(2, ril.GetChangedCount());
+                Assert.Equal(new[] { "OLD notes.md", "hello world.txt" }, tf.FileNames());
+
+                TempFolder.Calc(false);
+                ril.Apply();
+                Assert.Equal(new[] { "Hello World.txt", "Old Notes.md" }, tf.FileNames());
+                Assert.Equal(0, ril.GetErrorCount(false));
+
+                ril.UndoLog.Save();
+                Log log = Log.FromFile(TempFolder.NewestLog());
+                Assert.Equal(2, log.LogData.Count);
+                Assert.Contains("Changed 'Basic/Full Path' from '" + tf["hello world.txt"] + "' to '" + tf["Hello World.txt"] + "'", log.GetText());
+
+                log.Undo();
+                Assert.Equal(2, ril.Count);
+                ril.Apply();
+                Assert.Equal(new[] { "OLD notes.md", "hello world.txt" }, tf.FileNames());
+            }
+        }
+
+        [Fact]
+        public void AFileMissingOnApplyGetsAnErrorAndTheOthersAreRenamed()
+        {
+            using (TempFolder tf = new TempFolder("gone.txt", "kept.txt"))
+            {
+                RenameItemList ril = Context.Current.RenameItemList;
+                tf.AddItems("gone.txt", "kept.txt");
+                TempFolder.AddLettersCase(LettersCaseFilter.CaseType.Upper);
+                TempFolder.Calc(false);
+                File.Delete(tf["gone.txt"]);
+
+                ril.Apply();
+
+                Assert.Equal(new[] { "KEPT.txt" }, tf.FileNames());
+                Assert.Equal(1, ril.GetErrorCount(false));
+                Assert.Equal("File not found", ril[0].ApplyError.Desc);
+                Assert.Equal("File not found", ((LogDataEntry)ril.UndoLog.LogData[0]).Error.Desc);
+            }
+        }
+
+        [Fact]
+        public void AFolderItemChangesItsWholeNameAndIsMoved()
+        {
+            using (TempFolder tf = new TempFolder("my.dir/inner.txt"))
+            {
+                RenameItemList ril = Context.Current.RenameItemList;
+                ril.Add(tf.Path, "my.dir", true);
+                TempFolder.AddLettersCase(LettersCaseFilter.CaseType.Title);
+                TempFolder.Calc(false);
+                Assert.Equal(tf["My.Dir"], TempFolder.PreviewPath(ril[0]));
+
+                ril.Apply();
+                Assert.Equal(new[] { "My.Dir" }, tf.FileNames());
+                Assert.True(File.Exists(tf["My.Dir/inner.txt"]));
+            }
+        }
+
+        [Fact]
+        public void LettersCasePutsTheNameInTheChosenCase()
+        {
+            LettersCaseFilter f = new LettersCaseFilter();
+            string[] results = new string[3];
+            LettersCaseFilter.CaseType[] cases = { LettersCaseFilter.CaseType.Lower, LettersCaseFilter.CaseType.Upper, LettersCaseFilter.CaseType.Title };
+            for (int i = 0; i < cases.Length; i++)
+            {
+                f.Case = cases[i];
+                results[i] = "hELLO wORLD-it's_2nd";
+                f.Apply(ref results[i]);
+            }
+            Assert.Equal(new[] { "hello world-it's_2nd", "HELLO WORLD-IT'S_2ND", "Hello World-It's_2nd" }, results);
+        }
+
+        /// <summary>
+        /// A filter whose Apply always fails.
+        /// </summary>
+        private class FailingFilter : Filter
+        {
+            public override void Apply(ref string Value) { throw new InvalidOperationException("broken"); }
+            protected override void SaveSettings(XmlWriter xw) { }
+            protected override void LoadSettings(XmlNode FilterNode) { }
+        }
+
+        [Fact]
+        public void AFilterThatFailsGivesAPreviewErrorAndTheItemIsNotRenamed()
+        {
+            using (TempFolder tf = new TempFolder("a.txt"))
+            {
+                RenameItemList ril = Context.Current.RenameItemList;
+                tf.AddItems("a.txt");
+                TempFolder.AddLettersCase(LettersCaseFilter.CaseType.Upper);
+                Context.Current.AppliedFilters.Add(new FailingFilter { InstanceName = "Failing", Enabled = true });
+                TempFolder.Calc(false);
+
+                Assert.Equal(1, ril.GetErrorCount(true));
+                Assert.Contains("Failed to apply on the filter 'Failing'", ril[0].PreviewError.Desc);
+
+                ril.Apply();
+                Assert.Equal(new[] { "a.txt" }, tf.FileNames());
+                Assert.Empty(ril.UndoLog.LogData);
+            }
+        }
+    }
+}
