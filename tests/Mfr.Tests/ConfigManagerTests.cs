@@ -74,6 +74,9 @@ namespace SeldaVio.MFR.Tests
                 }
 
                 Assert.StartsWith("Failed to load configuration file " + path, err.ToString());
+                string log = File.ReadAllText(Context.Current.GetDataFilePath("mfrlog.txt"));
+                Assert.Contains("Failed to load configuration file " + path + Environment.NewLine + "System.Xml.XmlException", log);
+                Assert.EndsWith(Environment.NewLine, log);
                 Assert.Equal(7, cm.GetValue("Options/LogLimit", 7));
                 cm.SetValue(null, "Options/LogLimit", 3);
                 cm.Save();

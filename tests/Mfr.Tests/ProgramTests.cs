@@ -33,7 +33,9 @@ namespace SeldaVio.MFR.Tests
             using (TempFolder tf = new TempFolder("one file.txt", "TWO.txt", "skip.md"))
             {
                 string output;
+                DateTime start = DateTime.UtcNow.AddSeconds(-1);
                 Assert.Equal(0, Main(out output, "-filter", "Letters Case", "-apply", tf["*.txt"]));
+                Assert.True(File.GetLastWriteTimeUtc(Context.Current.ConfigFilePath) > start);
                 Assert.Contains(tf["one file.txt"] + "\t" + tf["One File.txt"] + Environment.NewLine, output);
                 Assert.Contains("2 items, 2 changed, 0 errors", output);
                 Assert.Equal(new[] { "One File.txt", "Two.txt", "skip.md" }, tf.FileNames());
