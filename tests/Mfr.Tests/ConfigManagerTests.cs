@@ -60,20 +60,10 @@ namespace SeldaVio.MFR.Tests
             {
                 string path = tf["mfrconfig.xml"];
                 File.WriteAllText(path, "<MFR-Config><Options>");
-                StringWriter err = new StringWriter();
-                TextWriter oldErr = Console.Error;
-                Console.SetError(err);
-                ConfigManager cm;
-                try
-                {
-                    cm = new ConfigManager(path);
-                }
-                finally
-                {
-                    Console.SetError(oldErr);
-                }
+                ConfigManager cm = null;
+                string err = TempFolder.CaptureConsole(() => cm = new ConfigManager(path));
 
-                Assert.StartsWith("Failed to load configuration file " + path, err.ToString());
+                Assert.StartsWith("Failed to load configuration file " + path, err);
                 string log = File.ReadAllText(Context.Current.GetDataFilePath("mfrlog.txt"));
                 Assert.Contains("Failed to load configuration file " + path + Environment.NewLine + "System.Xml.XmlException", log);
                 Assert.EndsWith(Environment.NewLine, log);

@@ -42,21 +42,11 @@ namespace SeldaVio.MFR.Tests
             {
                 FilterInfoAttribute fi = TempFolder.LettersCaseInfo();
                 SetDefaults("<Filter><InstanceName>Saved</InstanceName><Enabled>True</Enabled><Case>Sideways</Case></Filter>");
-                StringWriter err = new StringWriter();
-                TextWriter oldErr = Console.Error;
-                Console.SetError(err);
-                LettersCaseFilter f;
-                try
-                {
-                    f = (LettersCaseFilter)Context.Current.AppliedFilters.Add(fi);
-                }
-                finally
-                {
-                    Console.SetError(oldErr);
-                }
+                LettersCaseFilter f = null;
+                string err = TempFolder.CaptureConsole(() => f = (LettersCaseFilter)Context.Current.AppliedFilters.Add(fi));
 
                 Assert.Equal(LettersCaseFilter.CaseType.Title, f.Case);
-                Assert.Contains("Failed to restore filter 'SeldaVio.MFR.Filters.LettersCaseFilter'", err.ToString());
+                Assert.Contains("Failed to restore filter 'SeldaVio.MFR.Filters.LettersCaseFilter'", err);
             }
         }
 

@@ -11,20 +11,9 @@ namespace SeldaVio.MFR.Tests
         /// </summary>
         private static int Main(out string Output, params string[] Args)
         {
-            StringWriter sw = new StringWriter();
-            TextWriter oldOut = Console.Out, oldErr = Console.Error;
-            Console.SetOut(sw);
-            Console.SetError(sw);
-            try
-            {
-                return Program.Main(Args);
-            }
-            finally
-            {
-                Console.SetOut(oldOut);
-                Console.SetError(oldErr);
-                Output = sw.ToString();
-            }
+            int rc = 0;
+            Output = TempFolder.CaptureConsole(() => rc = Program.Main(Args));
+            return rc;
         }
 
         [Fact]

@@ -75,6 +75,27 @@ namespace SeldaVio.MFR.Tests
             Context.Current.RenameItemList.WaitForCalc(Timeout.Infinite);
         }
 
+        /// <summary>
+        /// Runs the action and returns what it wrote to standard output and standard error.
+        /// </summary>
+        public static string CaptureConsole(Action Run)
+        {
+            StringWriter sw = new StringWriter();
+            TextWriter oldOut = Console.Out, oldErr = Console.Error;
+            Console.SetOut(sw);
+            Console.SetError(sw);
+            try
+            {
+                Run();
+            }
+            finally
+            {
+                Console.SetOut(oldOut);
+                Console.SetError(oldErr);
+            }
+            return sw.ToString();
+        }
+
         public static string PreviewPath(RenameItem ri)
         {
             return (string)ri.GetPropStatus("Basic", "FullPath").GetValue(true);
