@@ -122,5 +122,39 @@ namespace SeldaVio.MFR.Tests
                 Assert.Empty(ril.UndoLog.LogData);
             }
         }
+
+        /// <summary>
+        /// A filter whose BeforeGroupApply fails while Fail is set.
+        /// </summary>
+        private class GroupFailingFilter : Filter
+        {
+            public bool Fail = true;
+            public override void BeforeGroupApply() { if (Fail) throw new InvalidOperationException("broken"); }
+            public override void Apply(ref string Value) { }
+            protected override void SaveSettings(XmlWriter xw) { }
+            protected override void LoadSettings(XmlNode FilterNode) { }
+        }
+
+        [Fact]
+        public void AGroupInitFailureBlocksOnlyTheRunItHappensIn()
+        {
+            using (TempFolder tf = new TempFolder("a.txt"))
+            {
+                RenameItemList ril = Context.Current.RenameItemList;
+                tf.AddItems("a.txt");
+                TempFolder.AddLettersCase(LettersCaseFilter.CaseType.Upper);
+                GroupFailingFilter failing = new GroupFailingFilter { InstanceName = "Failing", Enabled = true };
+                Context.Current.AppliedFilters.Add(failing);
+                Applier applier = new Applier();
+
+                applier.Apply(ril, Context.Current.AppliedFilters, true);
+                Assert.Contains("Failed to initialize on the filter 'Failing'", ril[0].PreviewError.Desc);
+
+                failing.Fail = false;
+                applier.Apply(ril, Context.Current.AppliedFilters, true);
+                Assert.Null(ril[0].PreviewError);
+                Assert.Equal(tf["A.txt"], TempFolder.PreviewPath(ril[0]));
+            }
+        }
     }
 }

@@ -24,6 +24,8 @@ namespace SeldaVio.MFR.Filters
 		public void Apply(RenameItemList ril, FilterList fil, bool IsPreview)
 		{
 			this.mAborted = false;
+			// Each run starts free of the errors of the last one.
+			this.ErrorOccurred = false;
 			// An empty list returns before any filter stage runs, so no group hooks fire.
 			if (ril.Count == 0)
 				return;
