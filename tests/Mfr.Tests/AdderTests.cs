@@ -63,5 +63,34 @@ namespace SeldaVio.MFR.Tests
                 Assert.Equal("folder '" + tf["nope"] + "' does not exist.", launcher.Exception.Message);
             }
         }
+
+        [Fact]
+        public void TheLauncherIsAddingWhileAProgressCallbackHoldsTheWorker()
+        {
+            using (TempFolder tf = new TempFolder("a.txt"))
+            {
+                ManualResetEvent entered = new ManualResetEvent(false), release = new ManualResetEvent(false);
+                Adder adder = new Adder(null, null);
+                adder.AdderProgress += delegate { entered.Set(); release.WaitOne(); return false; };
+                // Progress callbacks start 200 ms after the adder is made.
+                Thread.Sleep(250);
+                AdderLauncher launcher = new AdderLauncher();
+                launcher.StartAdd(adder, new[] { tf["a.txt"] });
+                try
+                {
+                    Assert.True(entered.WaitOne(5000));
+                    Assert.True(launcher.Adding);
+                }
+                finally
+                {
+                    release.Set();
+                }
+                while (launcher.Adding)
+                {
+                    Thread.Sleep(10);
+                }
+                Assert.Equal(1, adder.AddedCount);
+            }
+        }
     }
 }
