@@ -4,6 +4,7 @@ using System.Xml;
 using SeldaVio.MFR;
 using SeldaVio.MFR.Filters;
 using SeldaVio.MFR.Items;
+using SeldaVio.MFR.Props;
 using Xunit;
 
 namespace SeldaVio.MFR.Tests
@@ -39,6 +40,13 @@ namespace SeldaVio.MFR.Tests
                 ril.Apply();
                 Assert.Equal(new[] { "OLD notes.md", "hello world.txt" }, tf.FileNames());
             }
+        }
+
+        [Fact]
+        public void ALoggedPropertyOfAnUnknownGroupIsNamedByItsIds()
+        {
+            LogProp lp = new LogProp { Prop = new Prop("Gone", "Tag"), OldValue = "a", NewValue = "b" };
+            Assert.Equal("Changed 'Gone/Tag' from 'a' to 'b'", lp.GetText(new RenameItem(null, null, false)));
         }
 
         [Fact]

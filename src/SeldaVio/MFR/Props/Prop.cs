@@ -101,7 +101,7 @@ namespace SeldaVio.MFR.Props
         {
             get
             {
-                if (this.PropInfo != null)
+                if (this.Valid)
                 {
                     return PropInfo.Name;
                 }
