@@ -9,7 +9,7 @@ namespace SeldaVio.MFR.WinApi
     [StructLayout(LayoutKind.Sequential)]
     public struct COPYDATASTRUCT
     {
-        public int dwData;
+        public IntPtr dwData;
         public int cbData;
         public IntPtr lpData;
     }
