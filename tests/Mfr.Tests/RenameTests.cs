@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Threading;
 using System.Xml;
 using SeldaVio.MFR;
 using SeldaVio.MFR.Filters;
@@ -47,6 +48,35 @@ namespace SeldaVio.MFR.Tests
         {
             LogProp lp = new LogProp { Prop = new Prop("Gone", "Tag"), OldValue = "a", NewValue = "b" };
             Assert.Equal("Changed 'Gone/Tag' from 'a' to 'b'", lp.GetText(new RenameItem(null, null, false)));
+        }
+
+        [Fact]
+        public void APreviewAbortedRightAfterItsStartChangesNothing()
+        {
+            using (TempFolder tf = new TempFolder("a.txt"))
+            {
+                RenameItemList ril = Context.Current.RenameItemList;
+                tf.AddItems("a.txt");
+                TempFolder.AddLettersCase(LettersCaseFilter.CaseType.Upper);
+                // Each run waits for the abort, so it cannot finish before it. Whether the abort
+                // comes before the run has started is a race, so it is tried a number of times.
+                AutoResetEvent aborted = new AutoResetEvent(false);
+                Context.Current.AppliedFilters.Add(new GroupHookFilter { InstanceName = "Waiting", Enabled = true, Before = () => aborted.WaitOne() });
+                for (int i = 0; i < 50; i++)
+                {
+                    ril.StartCalcPreview(true);
+                    try
+                    {
+                        ril.AbortPreview();
+                    }
+                    finally
+                    {
+                        aborted.Set();
+                    }
+                    ril.WaitForCalc(Timeout.Infinite);
+                    Assert.Equal(tf["a.txt"], TempFolder.PreviewPath(ril[0]));
+                }
+            }
         }
 
         [Fact]
@@ -132,12 +162,12 @@ namespace SeldaVio.MFR.Tests
         }
 
         /// <summary>
-        /// A filter whose BeforeGroupApply fails while Fail is set.
+        /// A filter whose BeforeGroupApply runs Before, and that leaves the names as they are.
         /// </summary>
-        private class GroupFailingFilter : Filter
+        private class GroupHookFilter : Filter
         {
-            public bool Fail = true;
-            public override void BeforeGroupApply() { if (Fail) throw new InvalidOperationException("broken"); }
+            public Action Before;
+            public override void BeforeGroupApply() { Before(); }
             public override void Apply(ref string Value) { }
             protected override void SaveSettings(XmlWriter xw) { }
             protected override void LoadSettings(XmlNode FilterNode) { }
@@ -151,14 +181,15 @@ namespace SeldaVio.MFR.Tests
                 RenameItemList ril = Context.Current.RenameItemList;
                 tf.AddItems("a.txt");
                 TempFolder.AddLettersCase(LettersCaseFilter.CaseType.Upper);
-                GroupFailingFilter failing = new GroupFailingFilter { InstanceName = "Failing", Enabled = true };
+                GroupHookFilter failing = new GroupHookFilter { InstanceName = "Failing", Enabled = true };
+                failing.Before = () => { throw new InvalidOperationException("broken"); };
                 Context.Current.AppliedFilters.Add(failing);
                 Applier applier = new Applier();
 
                 applier.Apply(ril, Context.Current.AppliedFilters, true);
                 Assert.Contains("Failed to initialize on the filter 'Failing'", ril[0].PreviewError.Desc);
 
-                failing.Fail = false;
+                failing.Before = () => { };
                 applier.Apply(ril, Context.Current.AppliedFilters, true);
                 Assert.Null(ril[0].PreviewError);
                 Assert.Equal(tf["A.txt"], TempFolder.PreviewPath(ril[0]));

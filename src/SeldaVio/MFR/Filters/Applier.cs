@@ -23,7 +23,6 @@ namespace SeldaVio.MFR.Filters
 
 		public void Apply(RenameItemList ril, FilterList fil, bool IsPreview)
 		{
-			this.mAborted = false;
 			// Each run starts free of the errors of the last one.
 			this.ErrorOccurred = false;
 			// An empty list returns before any filter stage runs, so no group hooks fire.
@@ -81,6 +80,8 @@ namespace SeldaVio.MFR.Filters
 
 			#endregion
 
+			// Cleared when the run ends, so an Abort made before the run started still stops it.
+			this.mAborted = false;
 		}
 
 		private void BeforeGroupApply()

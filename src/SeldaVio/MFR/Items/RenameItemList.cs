@@ -148,7 +148,6 @@ namespace SeldaVio.MFR.Items
 
 		private void ApplierThreadStart()
 		{
-			mApplier = new Applier();
 			mApplier.Apply(this, Context.Current.AppliedFilters, IsPreview);
 		}
 
@@ -157,9 +156,11 @@ namespace SeldaVio.MFR.Items
 		/// </summary>
 		public void StartCalcPreview(bool IsPreview)
 		{
-			// Fields are set before Start so the new thread sees the right IsPreview flag.
+			// Fields are set before Start so the new thread sees the right IsPreview flag and
+			// AbortPreview and CurrentCalced reach the new applier at once.
 			ThreadStart ts = new ThreadStart (ApplierThreadStart);
 			this.IsPreview = IsPreview;
+			this.mApplier = new Applier();
 			this.mApplierThread = new Thread(ts);
 			mApplierThread.Priority = ThreadPriority.Highest;
 			mApplierThread.Start();
