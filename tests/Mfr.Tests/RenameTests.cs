@@ -99,6 +99,49 @@ namespace SeldaVio.MFR.Tests
             }
         }
 
+        /// <summary>
+        /// A property group of the tests: a loggable tag that has no value until one is set.
+        /// </summary>
+        public class TagPGInfo : PropGroupInfo
+        {
+            public override void Init()
+            {
+                ID = "TestTag";
+                Name = "Test Tag";
+                PropInfos = new[] { new PropInfo("Tag", "Tag", "Test", 100, true, false) };
+            }
+
+            public override PropertyGroup CreatePropertyGroup() { return new TagPG(); }
+
+            private class TagPG : PropertyGroup
+            {
+                private object mTag;
+                protected override void onInit() { }
+                public override void OnPreviewStarted() { mTag = null; }
+                public override object GetInitialValue(string PropertyKey) { return null; }
+                public override object GetValue(string PropertyKey) { return mTag; }
+                public override void SetValue(string PropertyKey, object Value) { mTag = Value; }
+                public override void Apply() { }
+            }
+        }
+
+        [Fact]
+        public void ASetPropertyThatHadNoValueIsAppliedWithTheRename()
+        {
+            using (TempFolder tf = new TempFolder("a.txt"))
+            {
+                RenameItemList ril = Context.Current.RenameItemList;
+                tf.AddItems("a.txt");
+                TempFolder.AddLettersCase(LettersCaseFilter.CaseType.Upper);
+                TempFolder.Calc(false);
+                ril[0].GetPropStatus("TestTag", "Tag").SetValue("x");
+
+                ril.Apply();
+                Assert.Equal(new[] { "A.txt" }, tf.FileNames());
+                Assert.Single(ril.UndoLog.LogData);
+            }
+        }
+
         [Fact]
         public void AFolderItemChangesItsWholeNameAndIsMoved()
         {

@@ -381,9 +381,9 @@ namespace SeldaVio.MFR.Items
 				{
 					// The exception is returned rather than thrown. Such values and
 					// non-serializable ones are left out, because the log is written with
-					// XmlSerializer.
+					// XmlSerializer; null is kept.
 					object value = ps.GetValueOrException(false, true);
-					if(value is Exception || !value.GetType().IsSerializable)
+					if(value is Exception || value != null && !value.GetType().IsSerializable)
 						continue;
 
 					vals[ps.Prop] = value;
@@ -425,7 +425,7 @@ namespace SeldaVio.MFR.Items
 					// disk.
 					object newVal = GetPropStatus(pr).GetValue(false);
 
-					if(!newVal.GetType().IsSerializable)
+					if(newVal != null && !newVal.GetType().IsSerializable)
 						continue;
 			
 					// Only changed values are logged. A property whose new value can't be read is
