@@ -38,6 +38,7 @@ namespace SeldaVio.MFR.Items
 		/// </summary>
 		internal RenameItem(string FullPath, bool IsFolder)
 		{
+			Counter = CurFileCounter++;
 			mFullPath = FullPath;
 			mIsFolder = IsFolder;
 			Init();
