@@ -255,13 +255,14 @@ namespace SeldaVio.MFR.Items
 					if (ApplyProgress != null)
 					{
 						// if event handler return true then...
-						if (ApplyProgress(this, idx++, ri, UndoLog))
+						if (ApplyProgress(this, idx, ri, UndoLog))
 						{
 							// ...cancel!...
 							break; 
 						}
 					}
 				}
+				idx++;
 			}
 
 			if (ApplyDone != null)
