@@ -75,7 +75,7 @@ namespace SeldaVio.MFR.Sort
             if (value1 is string && value2 is string && hi.Prop.PropInfo.UseNumericSort)
             {
                 // Text that is not a number maps to Int32.MaxValue, so it sorts after the numbers.
-                return Str2Num((string)value1) - Str2Num((string)value2);
+                return Str2Num((string)value1).CompareTo(Str2Num((string)value2));
             }
             // IComparable
             else if (value1 is IComparable && value2 is IComparable)
