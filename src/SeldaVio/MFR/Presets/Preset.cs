@@ -129,28 +129,34 @@ namespace SeldaVio.MFR.Presets
 		public void Save(string path)
 		{
 			XmlTextWriter xtw = new XmlTextWriter(path, System.Text.Encoding.UTF8);
-			xtw.WriteStartDocument();
-			xtw.WriteStartElement("Preset");
-			xtw.WriteAttributeString("Version", PresetVer);
-
-			xtw.WriteElementString("Description", this.Description);
-
-			mFilters.Save(xtw);
-			if(mHeaderList != null)
+			try
 			{
-				xtw.WriteStartElement("Headers");
-				mHeaderList.Save(xtw);
+				xtw.WriteStartDocument();
+				xtw.WriteStartElement("Preset");
+				xtw.WriteAttributeString("Version", PresetVer);
+
+				xtw.WriteElementString("Description", this.Description);
+
+				mFilters.Save(xtw);
+				if(mHeaderList != null)
+				{
+					xtw.WriteStartElement("Headers");
+					mHeaderList.Save(xtw);
+					xtw.WriteEndElement();
+				}
+				if(mSort != null)
+				{
+					xtw.WriteStartElement("SortFields");
+					mSort.Save(xtw);
+					xtw.WriteEndElement();
+				}
 				xtw.WriteEndElement();
+				xtw.WriteEndDocument();
 			}
-			if(mSort != null)
+			finally
 			{
-				xtw.WriteStartElement("SortFields");
-				mSort.Save(xtw);
-				xtw.WriteEndElement();
+				xtw.Close();
 			}
-			xtw.WriteEndElement();
-			xtw.WriteEndDocument();
-			xtw.Close();
 
 			mStorePath = path;
 		}
