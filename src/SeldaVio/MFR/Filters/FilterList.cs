@@ -147,12 +147,12 @@ namespace SeldaVio.MFR.Filters
 		}
 
 		/// <summary>
-		/// The Changed handler stays attached after removal; Filter_Changed checks List.Contains so
-		/// removed filters raise nothing.
+		/// Detaches the Changed handler, so a filter added back is not handled twice.
 		/// </summary>
 		public void Remove(Filter f)
 		{
 			this.List.Remove (f);
+			f.Changed -= new EventHandler(Filter_Changed);
 		}
 
 		public int IndexOf(Filter f)
