@@ -14,7 +14,7 @@ namespace SeldaVio.MFR.WinApi
 		/// <summary>
 		/// Returns true when the file name matches the wildcard spec, e.g. "a.txt" against "*.txt".
 		/// </summary>
-		[DllImport("Shlwapi.dll")]  
+		[DllImport("Shlwapi.dll", CharSet=CharSet.Unicode)]
 		public static extern bool PathMatchSpec(string pszFileParam, string pszSpec);
 
 		[DllImport("user32.dll", CharSet=CharSet.Auto)]
