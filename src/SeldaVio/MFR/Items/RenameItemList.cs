@@ -188,7 +188,7 @@ namespace SeldaVio.MFR.Items
 
 		/// <summary>
 		/// Gets the current calculated RenameItem's index. Even if the Applier got done
-		/// re-calculating all items, this property never gets reset until applier.Apply
+		/// re-calculating all items, this property never gets reset until StartCalcPreview
 		/// is called again.
 		/// </summary>
 		public int CurrentCalced
