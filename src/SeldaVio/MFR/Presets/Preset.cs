@@ -196,7 +196,6 @@ namespace SeldaVio.MFR.Presets
 			}
 
 			mLoaded = true;
-			mStorePath = mStorePath;
 		}
 
 		public void Delete()
