@@ -210,7 +210,7 @@ namespace SeldaVio.MFR.Filters
 			// Cleared first, so a throw partway through leaves a partly filled list.
 			Clear();
 			// A missing FilterList element gives null and throws on ChildNodes.
-			XmlNode node = ((XmlNode)ParentNode.SelectSingleNode("FilterList"));
+			XmlNode node = ParentNode.SelectSingleNode("FilterList");
 			foreach(XmlNode n in node.ChildNodes)
 			{
 				if (n.Name != "Filter")

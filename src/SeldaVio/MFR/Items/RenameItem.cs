@@ -212,8 +212,7 @@ namespace SeldaVio.MFR.Items
 		{
 			try
 			{
-				PropertyGroup pg;
-				pg = (PropertyGroup)pgi.CreatePropertyGroup();
+				PropertyGroup pg = pgi.CreatePropertyGroup();
 				pg.Init(this);
 				return pg;
 			}
@@ -274,8 +273,7 @@ namespace SeldaVio.MFR.Items
 			string uid = Prop.GetUID(pgid, pid);
 			if(!mPropStatuses.Contains(uid))
 			{
-				PropStatus ps;
-				ps = new PropStatus(this.GetPropertyGroup(pgid), pgid, pid);
+				PropStatus ps = new PropStatus(this.GetPropertyGroup(pgid), pgid, pid);
 				mPropStatuses[uid] = ps;
 				return ps;
 			}
