@@ -23,8 +23,7 @@ namespace SeldaVio.MFR.Items
 			mAdder = Adder;
 			mPaths = Paths;
 
-			ThreadStart som = new ThreadStart(AddThreadStart);
-			mThread = new Thread(som);
+			mThread = new Thread(new ThreadStart(AddThreadStart));
 			mThread.Priority = ThreadPriority.Highest;
 			mThread.Start();
 			// Waits up to 200 ms, returning early if the whole add finishes first.

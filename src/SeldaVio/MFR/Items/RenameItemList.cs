@@ -158,10 +158,9 @@ namespace SeldaVio.MFR.Items
 		{
 			// Fields are set before Start so the new thread sees the right IsPreview flag and
 			// AbortPreview and CurrentCalced reach the new applier at once.
-			ThreadStart ts = new ThreadStart (ApplierThreadStart);
 			this.IsPreview = IsPreview;
 			this.mApplier = new Applier();
-			this.mApplierThread = new Thread(ts);
+			this.mApplierThread = new Thread(new ThreadStart(ApplierThreadStart));
 			mApplierThread.Priority = ThreadPriority.Highest;
 			mApplierThread.Start();
 		}
