@@ -26,11 +26,11 @@ namespace SeldaVio.MFR.Sort
         private int CompareByHeader(Props.Header hi, RenameItem ri1, RenameItem ri2)
         {
 
-            Props.PropStatus nv1 = ri1.GetPropStatus(hi.Prop);
-            Props.PropStatus nv2 = ri2.GetPropStatus(hi.Prop);
+            Props.PropStatus ps1 = ri1.GetPropStatus(hi.Prop);
+            Props.PropStatus ps2 = ri2.GetPropStatus(hi.Prop);
 
-            object value1 = nv1.GetValueOrException(hi.IsPreview, false);
-            object value2 = nv2.GetValueOrException(hi.IsPreview, false);
+            object value1 = ps1.GetValueOrException(hi.IsPreview, false);
+            object value2 = ps2.GetValueOrException(hi.IsPreview, false);
 
             int ret1 = 0; // value1 OK
             int ret2 = 0; // value2 OK
@@ -85,8 +85,8 @@ namespace SeldaVio.MFR.Sort
             }
 
             // String comparison
-            string s1 = nv1.GetDisplayText(value1).Text;
-            string s2 = nv2.GetDisplayText(value2).Text;
+            string s1 = ps1.GetDisplayText(value1).Text;
+            string s2 = ps2.GetDisplayText(value2).Text;
             return String.Compare(s1, s2);
         }
 
