@@ -48,7 +48,7 @@ namespace SeldaVio.MFR.Items
 				return; // unlimited
 
 			DirectoryInfo di = new DirectoryInfo(Context.Current.LogPath);
-			FileInfo[] logfiles = di.GetFiles("*.mfrlog");
+			FileInfo[] logfiles = di.GetFiles("*." + LOG_FILE_EXT);
 
 			if(logfiles.Length < MaxLogs)
 				return; // no extra logs
@@ -73,7 +73,7 @@ namespace SeldaVio.MFR.Items
 				return;
 
 			// name of file to save to
-			string name = DateTime.Now.ToString("yyyyMMddHHmmss") + ".mfrlog";
+			string name = DateTime.Now.ToString("yyyyMMddHHmmss") + "." + LOG_FILE_EXT;
 			string path = System.IO.Path.Combine(Context.Current.LogPath, name);
 
 			// folder exists?
