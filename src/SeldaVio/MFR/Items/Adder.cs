@@ -91,7 +91,7 @@ namespace SeldaVio.MFR.Items
 			}
 		}
 
-		#region IsFileFileApproved
+		#region IsFilenameMatchMasks
 		/// <summary>
 		/// A per-call mask overrides the default one, and when both are null every name passes.
 		/// Exclude masks are checked afterwards, and any match rejects the name.
@@ -122,7 +122,7 @@ namespace SeldaVio.MFR.Items
 			// file is not excluded
 			return true; // approve
 		}
-		#endregion IsFileFileApproved
+		#endregion IsFilenameMatchMasks
 
 		private void AddItem(string path, bool IsFolder, string mask)
 		{
